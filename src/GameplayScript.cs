@@ -477,7 +477,7 @@ public class GameplayScript : MonoBehaviour {
 		GssAdSdk.MelrovikAds.onApplicationQuit ();
 	}
 
-	void onApplicationPause(bool isPaused) {
+	void OnApplicationPause(bool isPaused) {
 		GssAdSdk.MelrovikAds.onApplicationPause(isPaused);
 	}
 
