@@ -306,7 +306,7 @@ public class GameplayScript : MonoBehaviour {
 	}
 
 	public void ShowPauseDialog() {
-		ShowControls ();
+		HideControls ();
 		pauseDialog.SetActive (true);
 	}
 
@@ -479,10 +479,11 @@ public class GameplayScript : MonoBehaviour {
 
 	void OnApplicationPause(bool isPaused) {
 		GssAdSdk.MelrovikAds.onApplicationPause(isPaused);
+		onApplicationResume (isPaused);
 	}
 
 	void onApplicationResume(bool isPaused){
-		if (isPaused) {
+		if (!isPaused) {
 						GssAdSdk.MelrovikAds.onApplicationResume ();
 		}
 	}
