@@ -66,7 +66,6 @@ public class GameplayScript : MonoBehaviour {
 		SetControls ();
 		isGameComplete = false;
 		ShowObjectiveDialog ();
-		int currentLevel = PlayerPrefs.GetInt ("CurrentLevel" , 1);
 
 	}
 
